@@ -58,6 +58,26 @@ namespace JJBAMod.Survivors.Diavolo
             meleeDriver.noRepeat = false;
             meleeDriver.nextHighPriorityOverride = null;
 
+            AISkillDriver smashDriver = aiMasterObject.AddComponent<AISkillDriver>();
+            smashDriver.customName = "Use Secondary Smash";
+            smashDriver.skillSlot = SkillSlot.Secondary;
+            smashDriver.requireSkillReady = true;
+            smashDriver.minDistance = 0f;
+            smashDriver.maxDistance = 8f;
+            smashDriver.selectionRequiresTargetLoS = false;
+            smashDriver.selectionRequiresOnGround = false;
+            smashDriver.selectionRequiresAimTarget = false;
+            smashDriver.maxTimesSelected = -1;
+            smashDriver.moveTargetType = AISkillDriver.TargetType.CurrentEnemy;
+            smashDriver.activationRequiresTargetLoS = false;
+            smashDriver.activationRequiresAimTargetLoS = false;
+            // Holds the smash until aim is confirmed.
+            smashDriver.activationRequiresAimConfirmation = true;
+            smashDriver.movementType = AISkillDriver.MovementType.ChaseMoveTarget;
+            smashDriver.moveInputScale = 1f;
+            smashDriver.aimType = AISkillDriver.AimType.AtMoveTarget;
+            smashDriver.buttonPressType = AISkillDriver.ButtonPressType.Hold;
+
             // Fields not set on this and later drivers keep their component defaults.
             AISkillDriver bloodDriver = aiMasterObject.AddComponent<AISkillDriver>();
             bloodDriver.customName = "Use Secondary Blood";

@@ -12,6 +12,7 @@ namespace JJBAMod.Survivors.Diavolo
         public static void Init()
         {
             Content.AddEntityState(typeof(KingCrimsonPunch));
+            Content.AddEntityState(typeof(KingCrimsonSmash));
             Content.AddEntityState(typeof(BloodThrow));
             Content.AddEntityState(typeof(BloodThrowFire));
             Content.AddEntityState(typeof(BloodBackstrike));

@@ -171,6 +171,7 @@ namespace JJBAMod.Survivors.Diavolo
             this.bodyPrefab.AddComponent<TimeEraseController>();
 
             this.bodyPrefab.AddComponent<KingCrimsonColor>();
+            this.bodyPrefab.AddComponent<DiavoloMarkTracker>();
 
             // the King Crimson stand, standing off behind him
             StandUser standUser = Stands.AddStandUser(this.bodyPrefab, this.bodyName, new StandDefinition
@@ -262,6 +263,25 @@ namespace JJBAMod.Survivors.Diavolo
             // Epitaph spend 28 and 12 themselves, so a change here has to be mirrored there.
             smash.standCost = 14f;
             Skills.AddSecondarySkills(this.bodyPrefab, smash);
+
+            // Blood Throw, the second secondary: its rule lets the backstrike through with a live mark.
+            BloodThrowSkillDef blood = Skills.CreateSkillDef<BloodThrowSkillDef>(new SkillDefInfo
+            {
+                skillName = "DiavoloBloodThrow",
+                skillNameToken = DIAVOLO_PREFIX + "SECONDARY_BLOOD_NAME",
+                skillDescriptionToken = DIAVOLO_PREFIX + "SECONDARY_BLOOD_DESCRIPTION",
+                keywordTokens = new[] { "KEYWORD_JJBA_STAND" },
+                skillIcon = Icon<Sprite>("texDiavoloSecondary", "texSecondaryIcon"),
+                activationState = new EntityStates.SerializableEntityStateType(typeof(SkillStates.BloodThrow)),
+                activationStateMachineName = "Weapon2",
+                interruptPriority = EntityStates.InterruptPriority.Skill,
+                baseRechargeInterval = 5f,
+                baseMaxStock = 1,
+                fullRestockOnAssign = true,
+                isCombatSkill = true,
+                cancelSprintingOnActivation = false,
+            });
+            Skills.AddSecondarySkills(this.bodyPrefab, blood);
 
             // --- UTILITY: Time Erase. 9s cooldown, mustKeyPress, costs 22
             Skills.CreateGenericSkillWithSkillFamily(this.bodyPrefab, SkillSlot.Utility);

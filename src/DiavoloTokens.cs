@@ -49,6 +49,10 @@ namespace JJBAMod.Survivors.Diavolo
                 "Without his stand, Diavolo punches for <style=cIsDamage>120% damage</style>.");
 
             // secondary
+            Language.Add(prefix + "SECONDARY_SMASH_NAME", "Crimson Smash");
+            Language.Add(prefix + "SECONDARY_SMASH_DESCRIPTION",
+                "King Crimson smashes the ground in front of you, hitting everything within 7m for " +
+                "<style=cIsDamage>450% damage</style> and throwing it into the air.");
             Language.Add(prefix + "SECONDARY_BLOOD_NAME", "Blood Throw");
             Language.Add(prefix + "SECONDARY_BLOOD_DESCRIPTION",
                 "Flick your blood forward for <style=cIsDamage>200% damage</style>, <style=cIsUtility>marking</style> what it hits " +
