@@ -35,6 +35,7 @@ namespace Tests
         {
             PlayerLoop.Clear();
             NetworkServer.active = true;
+            Time.fixedDeltaTime = 0.02f;
             GameObject ground = new GameObject("Ground") { layer = LayerIndex.world.intVal };
             ground.transform.position = new Vector3(0f, -0.5f, 0f);
             ground.AddComponent<BoxCollider>().size = new Vector3(200f, 1f, 200f);
