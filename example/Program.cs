@@ -81,7 +81,8 @@ if (hunter)
     master.GetComponent<BaseAI>().currentEnemy.gameObject = diavolo.gameObject;
 }
 PlayerLoop.Run(0.1f);
-Console.WriteLine($"spawned Diavolo (skin {skin}, stand {Stand(diavolo)?.GetType().GetProperty("StandObject")?.GetValue(Stand(diavolo))}) and {enemies.Count} enemies");
+GameObject standObject = (GameObject)Stand(diavolo).GetType().GetProperty("StandObject").GetValue(Stand(diavolo));
+Console.WriteLine($"spawned Diavolo (skin {skin}, King Crimson in {standObject.GetComponentInChildren<Renderer>().sharedMaterial.name}) and {enemies.Count} enemies");
 Print();
 
 foreach (string skill in skills)
