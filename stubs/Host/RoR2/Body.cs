@@ -200,7 +200,6 @@ namespace RoR2
         public HurtBoxGroup hurtBoxGroup;
         public short indexInGroup;
 
-        public Collider collider => GetComponent<Collider>();
         public TeamIndex teamIndex => healthComponent && healthComponent.body && healthComponent.body.teamComponent ? healthComponent.body.teamComponent.teamIndex : TeamIndex.None;
     }
 
@@ -305,7 +304,6 @@ namespace RoR2
         {
             public Renderer renderer;
             public Material defaultMaterial;
-            public UnityEngine.Rendering.ShadowCastingMode defaultShadowCastingMode;
             public bool ignoreOverlays;
         }
 

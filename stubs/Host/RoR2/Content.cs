@@ -18,7 +18,6 @@ namespace RoR2
         public int intVal;
         public LayerMask mask => 1 << intVal;
 
-        public static readonly LayerIndex defaultLayer = new LayerIndex { intVal = 0 };
         public static readonly LayerIndex world = new LayerIndex { intVal = 11 };
         public static readonly LayerIndex entityPrecise = new LayerIndex { intVal = 14 };
         public static readonly LayerIndex projectile = new LayerIndex { intVal = 13 };
@@ -176,8 +175,6 @@ namespace RoR2
         public Color buffColor = Color.white;
         public bool canStack;
         public bool isDebuff;
-        public bool isCooldown;
-        public bool isHidden;
     }
 
     public static class RoR2Content
@@ -213,16 +210,14 @@ namespace RoR2
         public Quaternion rotation = Quaternion.identity;
     }
 
-    /// <summary>Effects draw nothing; the host only counts them.</summary>
+    /// <summary>Effects draw nothing.</summary>
     public static class EffectManager
     {
-        public static int spawnedCount;
-
-        public static void SpawnEffect(GameObject effectPrefab, EffectData effectData, bool transmit) => spawnedCount++;
-        public static void SimpleEffect(GameObject effectPrefab, Vector3 position, Quaternion rotation, bool transmit) => spawnedCount++;
-        public static void SimpleImpactEffect(GameObject effectPrefab, Vector3 hitPos, Vector3 normal, bool transmit) => spawnedCount++;
-        public static void SimpleMuzzleFlash(GameObject effectPrefab, GameObject obj, string muzzleName, bool transmit) => spawnedCount++;
-        public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 soundPosition, bool transmit) => spawnedCount++;
+        public static void SpawnEffect(GameObject effectPrefab, EffectData effectData, bool transmit) { }
+        public static void SimpleEffect(GameObject effectPrefab, Vector3 position, Quaternion rotation, bool transmit) { }
+        public static void SimpleImpactEffect(GameObject effectPrefab, Vector3 hitPos, Vector3 normal, bool transmit) { }
+        public static void SimpleMuzzleFlash(GameObject effectPrefab, GameObject obj, string muzzleName, bool transmit) { }
+        public static void SimpleSoundEffect(NetworkSoundEventIndex soundEventIndex, Vector3 soundPosition, bool transmit) { }
     }
 
     public static class Util
@@ -244,7 +239,6 @@ namespace RoR2
     {
         public float amplitude;
         public float frequency;
-        public float cycleOffset;
     }
 
     /// <summary>Camera shake: records its wave and radius and shakes nothing.</summary>

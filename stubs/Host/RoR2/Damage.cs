@@ -11,8 +11,6 @@ namespace RoR2
     public enum DamageType : uint
     {
         Generic = 0,
-        NonLethal = 1 << 0,
-        BypassArmor = 1 << 1,
         Stun1s = 1 << 5,
         BleedOnHit = 1 << 10,
     }
@@ -34,10 +32,8 @@ namespace RoR2
             this.damageSource = damageSource;
         }
 
-        public static DamageTypeCombo Generic => new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.NoneSpecified);
         public static DamageTypeCombo GenericPrimary => new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.Primary);
         public static DamageTypeCombo GenericSecondary => new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.Secondary);
-        public static DamageTypeCombo GenericUtility => new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.Utility);
         public static DamageTypeCombo GenericSpecial => new DamageTypeCombo(DamageType.Generic, DamageTypeExtended.Generic, DamageSource.Special);
 
         public static DamageTypeCombo operator |(DamageTypeCombo combo, DamageType type) =>

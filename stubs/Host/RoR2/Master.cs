@@ -11,7 +11,6 @@ namespace RoR2
         public static IReadOnlyList<CharacterMaster> readOnlyInstancesList => instances;
 
         public GameObject bodyPrefab;
-        public TeamIndex teamIndex = TeamIndex.Monster;
 
         public CharacterAI.BaseAI[] aiComponents => GetComponents<CharacterAI.BaseAI>();
 

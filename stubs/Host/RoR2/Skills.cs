@@ -28,9 +28,6 @@ namespace RoR2
         public PassiveSkill passiveSkill;
 
         public GenericSkill[] allSkills => GetComponents<GenericSkill>();
-
-        public GenericSkill GetSkill(SkillSlot slot) =>
-            slot == SkillSlot.Primary ? primary : slot == SkillSlot.Secondary ? secondary : slot == SkillSlot.Utility ? utility : slot == SkillSlot.Special ? special : null;
     }
 
     public class GenericSkill : MonoBehaviour
@@ -48,7 +45,6 @@ namespace RoR2
         public CharacterBody characterBody => GetComponent<CharacterBody>();
         public EntityStateMachine stateMachine => skillDef ? EntityStateMachine.FindByCustomName(gameObject, skillDef.activationStateMachineName) : null;
         public int maxStock => skillDef ? skillDef.baseMaxStock : 0;
-        public float cooldownRemaining => stock >= maxStock ? 0f : skillDef.baseRechargeInterval - rechargeStopwatch;
 
         private void Awake()
         {
@@ -123,11 +119,9 @@ namespace RoR2.Skills
         public int requiredStock = 1;
         public int stockToConsume = 1;
         public bool fullRestockOnAssign = true;
-        public bool resetCooldownTimerOnUse;
         public bool isCombatSkill;
         public bool mustKeyPress;
         public bool cancelSprintingOnActivation = true;
-        public bool canceledFromSprinting;
 
         public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
 
@@ -150,7 +144,6 @@ namespace RoR2.Skills
         {
             skillSlot.stateMachine.SetInterruptState(InstantiateNextState(skillSlot), interruptPriority);
             skillSlot.stock -= stockToConsume;
-            if (resetCooldownTimerOnUse) skillSlot.rechargeStopwatch = 0f;
         }
 
         public virtual void OnFixedUpdate(GenericSkill skillSlot) => skillSlot.RunRecharge(Time.fixedDeltaTime);

@@ -127,8 +127,6 @@ namespace RoR2
         public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName) =>
             gameObject.GetComponents<EntityStateMachine>().FirstOrDefault(m => m.customName == customName);
 
-        public bool HasPendingState() => nextState != null;
-
         public void SetNextState(EntityState newState) => nextState = newState;
 
         public void SetNextStateToMain() => SetNextState(mainStateType.Instantiate());

@@ -80,8 +80,6 @@ namespace UnityEngine
         public bool Contains(string name) => assets.Any(a => a.name == name);
 
         public T LoadAsset<T>(string name) where T : Object => assets.OfType<T>().FirstOrDefault(a => a.name == name);
-
-        public T[] LoadAllAssets<T>() where T : Object => assets.OfType<T>().ToArray();
     }
 }
 

@@ -27,7 +27,6 @@ namespace UnityEngine.Networking
         public void Write(bool value) => writer.Write(value);
         public void Write(byte value) => writer.Write(value);
         public void Write(int value) => writer.Write(value);
-        public void Write(float value) => writer.Write(value);
 
         public void Write(Vector3 value)
         {
@@ -53,7 +52,6 @@ namespace UnityEngine.Networking
         public bool ReadBoolean() => reader.ReadBoolean();
         public byte ReadByte() => reader.ReadByte();
         public int ReadInt32() => reader.ReadInt32();
-        public float ReadSingle() => reader.ReadSingle();
         public Vector3 ReadVector3() => new Vector3(reader.ReadSingle(), reader.ReadSingle(), reader.ReadSingle());
         public GameObject ReadGameObject() => NetworkServer.FindLocalObject(reader.ReadInt32());
     }

@@ -79,7 +79,7 @@ namespace UnityEngine
             Transform t = copy is GameObject go ? go.transform : ((Component)(Object)copy).transform;
             t.position = position;
             t.rotation = rotation;
-            ((GameObject)(t.gameObject)).Enter();
+            t.gameObject.Enter();
             return copy;
         }
 
@@ -178,8 +178,6 @@ namespace UnityEngine
             else primitive.AddComponent<BoxCollider>();
             return primitive;
         }
-
-        public void SetActive(bool value) => activeSelf = value;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
@@ -316,8 +314,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get; private set; }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 position
         {
@@ -338,9 +334,6 @@ namespace UnityEngine
             get => rotation * Vector3.forward;
             set => rotation = Quaternion.LookRotation(value);
         }
-
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 point) => position + rotation * Vector3.Scale(lossyScale, point);
 
@@ -368,15 +361,12 @@ namespace UnityEngine
             if (newParent != null && newParent.gameObject.inScene) gameObject.Enter();
         }
 
-        public Transform Find(string childName) => children.FirstOrDefault(c => c.name == childName);
-
         internal override Component Copy() => throw new InvalidOperationException("transforms are copied with their game object");
     }
 
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; internal set; }
@@ -394,7 +384,6 @@ namespace UnityEngine
         {
             Time.deltaTime = Time.unscaledDeltaTime = Time.fixedDeltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.fixedTime = Time.time;
             foreach (MonoBehaviour behaviour in Live()) if (!behaviour.started) { behaviour.started = true; Send(behaviour, "Start"); }
             foreach (MonoBehaviour behaviour in Live()) Send(behaviour, "FixedUpdate");
             foreach (MonoBehaviour behaviour in Live()) Send(behaviour, "Update");

@@ -44,8 +44,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public bool useGravity = true;
-        public bool isKinematic;
-        public Vector3 velocity;
         public CollisionDetectionMode collisionDetectionMode;
     }
 

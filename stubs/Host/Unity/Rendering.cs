@@ -50,8 +50,6 @@ namespace UnityEngine
 
         public void SetColor(string property, Color value) => properties[property] = value;
         public void SetFloat(string property, float value) => properties[property] = value;
-        public Color GetColor(string property) => properties.TryGetValue(property, out object v) ? (Color)v : Color.white;
-        public float GetFloat(string property) => properties.TryGetValue(property, out object v) ? (float)v : 0f;
     }
 
     public class MaterialPropertyBlock

@@ -39,9 +39,6 @@ namespace JJBAMod.Modules
             body.baseArmor = bodyInfo.armor;
             body.baseMoveSpeed = bodyInfo.moveSpeed;
             body.baseJumpCount = bodyInfo.jumpCount;
-            body.baseDamage = bodyInfo.damage;
-            body.baseAttackSpeed = bodyInfo.attackSpeed;
-            body.baseCrit = bodyInfo.crit;
 
             model.AddComponent<CharacterModel>().body = body;
             model.AddComponent<Animator>();
@@ -50,20 +47,19 @@ namespace JJBAMod.Modules
             return bodyPrefab;
         }
 
-        /// <summary>Renderer infos from the model's ChildLocator children, on the hopoo shader unless told otherwise.</summary>
+        /// <summary>Renderer infos from the model's ChildLocator children, on the hopoo shader.</summary>
         internal static CharacterModel SetupCharacterModel(GameObject bodyPrefab, CustomRendererInfo[] customInfos)
         {
             Transform model = bodyPrefab.GetComponent<ModelLocator>().modelTransform;
             ChildLocator childLocator = model.GetComponent<ChildLocator>();
             CharacterModel characterModel = model.GetComponent<CharacterModel>();
             characterModel.baseRendererInfos = customInfos
-                .Select(info => (info, renderer: childLocator ? childLocator.FindChild(info.childName)?.GetComponent<Renderer>() : null))
-                .Where(pair => pair.renderer)
-                .Select(pair =>
+                .Select(info => childLocator ? childLocator.FindChild(info.childName)?.GetComponent<Renderer>() : null)
+                .Where(renderer => renderer)
+                .Select(renderer =>
                 {
-                    Material material = pair.info.material ? pair.info.material : pair.renderer.sharedMaterial;
-                    if (material && !pair.info.dontHotpoo) material.shader = Materials.hotpoo.shader;
-                    return new CharacterModel.RendererInfo { renderer = pair.renderer, defaultMaterial = material, ignoreOverlays = pair.info.ignoreOverlays };
+                    if (renderer.sharedMaterial) renderer.sharedMaterial.shader = Materials.hotpoo.shader;
+                    return new CharacterModel.RendererInfo { renderer = renderer, defaultMaterial = renderer.sharedMaterial };
                 }).ToArray();
             return characterModel;
         }

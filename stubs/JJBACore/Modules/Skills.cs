@@ -53,11 +53,9 @@ namespace JJBAMod.Modules
             skillDef.interruptPriority = info.interruptPriority;
             skillDef.baseRechargeInterval = info.baseRechargeInterval;
             skillDef.baseMaxStock = info.baseMaxStock;
-            skillDef.rechargeStock = info.rechargeStock;
             skillDef.requiredStock = info.requiredStock;
             skillDef.stockToConsume = info.stockToConsume;
             skillDef.fullRestockOnAssign = info.fullRestockOnAssign;
-            skillDef.resetCooldownTimerOnUse = info.resetCooldownTimerOnUse;
             skillDef.isCombatSkill = info.isCombatSkill;
             skillDef.mustKeyPress = info.mustKeyPress;
             skillDef.cancelSprintingOnActivation = info.cancelSprintingOnActivation;
@@ -92,11 +90,9 @@ namespace JJBAMod.Modules
         public InterruptPriority interruptPriority = InterruptPriority.Skill;
         public float baseRechargeInterval;
         public int baseMaxStock = 1;
-        public int rechargeStock = 1;
         public int requiredStock = 1;
         public int stockToConsume = 1;
         public bool fullRestockOnAssign = true;
-        public bool resetCooldownTimerOnUse;
         public bool isCombatSkill = true;
         public bool mustKeyPress;
         public bool cancelSprintingOnActivation = true;

@@ -21,9 +21,6 @@ namespace JJBAMod.Modules.Characters
         public float armor;
         public float moveSpeed = 7f;
         public int jumpCount = 1;
-        public float damage = 12f;
-        public float attackSpeed = 1f;
-        public float crit = 1f;
         public float cameraParamsVerticalOffset = 1.37f;
         public float cameraParamsDepth = -10f;
     }
@@ -31,17 +28,12 @@ namespace JJBAMod.Modules.Characters
     public class CustomRendererInfo
     {
         public string childName;
-        public Material material;
-        public bool dontHotpoo;
-        public bool ignoreOverlays;
     }
 
     public abstract class ItemDisplaysBase { }
 
     public abstract class SurvivorBase<T> where T : SurvivorBase<T>
     {
-        public static T instance { get; private set; }
-
         public abstract string assetBundleName { get; }
         public abstract string bodyName { get; }
         public abstract string masterName { get; }
@@ -62,7 +54,6 @@ namespace JJBAMod.Modules.Characters
 
         public virtual void Initialize()
         {
-            instance = (T)this;
             if (!assetBundle) assetBundle = Asset.LoadAssetBundle(assetBundleName);
             InitializeCharacter();
         }
