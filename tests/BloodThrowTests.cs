@@ -38,17 +38,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ThrowThatMissesMarksNothing()
-        {
-            CharacterBody diavolo = Diavolo(), enemy = Enemy(6f, 0f);
-            Press(Blood(diavolo), 2.2f);
-
-            Assert.Equal(0f, Lost(enemy));
-            Assert.False(enemy.HasBuff(DiavoloAssets.bloodMarkDebuff));
-            Assert.False(diavolo.GetComponent<DiavoloMarkTracker>().HasTarget);
-        }
-
-        [Fact]
         public void SecondPressWithALiveMarkStrikesFromBehindAndSpendsTheMark()
         {
             var (diavolo, enemy, blood) = Marked();

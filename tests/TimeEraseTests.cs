@@ -49,15 +49,21 @@ namespace Tests
         public void WhenTimeResumesTheThreeNearestEnemiesWithinSixteenMetresAreStruckAndHitsCrit()
         {
             CharacterBody diavolo = Diavolo();
-            CharacterBody[] enemies = { Enemy(0f, 3f), Enemy(-5f, 0f), Enemy(0f, -8f), Enemy(10f, 0f), Enemy(0f, 17f) };
+            CharacterBody[] enemies = { Enemy(0f, 3f), Enemy(15f, 0f), Enemy(0f, 17f) };
             Press(diavolo.GetComponent<SkillLocator>().utility, 2.56f);
 
-            Assert.Equal(new[] { 144f, 144f, 144f, 0f, 0f }, enemies.Select(e => (float)System.Math.Round(Lost(e), 2)));
-            Assert.Equal(new[] { true, true, true, false, false }, enemies.Select(e => e.GetComponent<SetStateOnHurt>().isStunned));
+            Assert.Equal(new[] { 144f, 144f, 0f }, enemies.Select(e => (float)System.Math.Round(Lost(e), 2)));
+            Assert.Equal(new[] { true, true, false }, enemies.Select(e => e.GetComponent<SetStateOnHurt>().isStunned));
             Assert.True(diavolo.HasBuff(DiavoloAssets.resultBuff));
             Assert.Equal(100f, diavolo.crit);
             PlayerLoop.Run(2f);
             Assert.Equal(0f, diavolo.crit);
+
+            // After the cooldown, a second erase with four enemies in range strikes only the three nearest.
+            enemies = enemies.Concat(new[] { Enemy(-5f, 0f), Enemy(0f, -8f) }).ToArray();
+            PlayerLoop.Run(4.5f);
+            Press(diavolo.GetComponent<SkillLocator>().utility, 2.56f);
+            Assert.Equal(new[] { 288f, 144f, 0f, 144f, 144f }, enemies.Select(e => (float)System.Math.Round(Lost(e), 2)));
         }
 
         [Theory]

@@ -37,7 +37,7 @@ namespace Tests
 
             Assert.Equal(new[] { enemies[1], enemies[2], enemies[0] }, struck.OrderBy(s => s.Value).Select(s => s.Key));
             Assert.InRange(struck[enemies[1]], 4.87f, 4.90f);
-            Assert.Equal(0.07f, struck[enemies[0]] - struck[enemies[2]], 1);
+            Assert.InRange(struck[enemies[0]] - struck[enemies[2]], 0.065f, 0.075f);
             Assert.Equal(new[] { 216f, 216f, 216f, 0f }, enemies.Select(e => (float)System.Math.Round(Lost(e), 2)));
             Assert.All(enemies.Take(3), e => Assert.True(e.HasBuff(RoR2Content.Buffs.Bleeding)));
             var erase = Assert.IsType<TimeErase>(EntityStateMachine.FindByCustomName(diavolo.gameObject, "Weapon2").state);

@@ -1,7 +1,6 @@
 // Stand-in for BepInEx: plugin attributes, the plugin base class with its info and logger, and
 // log sources. Loading plugins from their folders is the host's part (example/).
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
@@ -26,16 +25,9 @@ namespace BepInEx
     public class BepInDependency : Attribute
     {
         [Flags]
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+        public enum DependencyFlags { HardDependency = 1 }
 
-        public string DependencyGUID { get; }
-        public DependencyFlags Flags { get; }
-
-        public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency)
-        {
-            this.DependencyGUID = DependencyGUID;
-            this.Flags = Flags;
-        }
+        public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency) { }
     }
 
     public class PluginInfo
@@ -57,7 +49,7 @@ namespace BepInEx
 
 namespace BepInEx.Logging
 {
-    public enum LogLevel { None = 0, Fatal = 1, Error = 2, Warning = 4, Message = 8, Info = 16, Debug = 32 }
+    public enum LogLevel { Error = 2, Warning = 4 }
 
     public class LogEventArgs : EventArgs
     {
@@ -77,17 +69,10 @@ namespace BepInEx.Logging
 
     public static class Logger
     {
-        public static readonly List<ManualLogSource> Sources = new List<ManualLogSource>();
-
         /// <summary>Every line logged by any source.</summary>
         public static event EventHandler<LogEventArgs> Listeners;
 
-        public static ManualLogSource CreateLogSource(string sourceName)
-        {
-            ManualLogSource source = new ManualLogSource(sourceName);
-            Sources.Add(source);
-            return source;
-        }
+        public static ManualLogSource CreateLogSource(string sourceName) => new ManualLogSource(sourceName);
 
         internal static void Publish(LogEventArgs args)
         {

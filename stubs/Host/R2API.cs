@@ -23,16 +23,8 @@ namespace R2API
     {
         public class StatHookEventArgs : EventArgs
         {
-            public float baseHealthAdd;
-            public float healthMultAdd;
-            public float baseMoveSpeedAdd;
             public float moveSpeedMultAdd;
-            public float baseDamageAdd;
-            public float damageMultAdd;
-            public float baseAttackSpeedAdd;
-            public float attackSpeedMultAdd;
             public float critAdd;
-            public float armorAdd;
         }
 
         public delegate void StatHookEventHandler(CharacterBody sender, StatHookEventArgs args);
@@ -59,7 +51,6 @@ namespace R2API
         public static readonly List<BuffDef> buffs = new List<BuffDef>();
         public static readonly List<NetworkSoundEventDef> networkSoundEvents = new List<NetworkSoundEventDef>();
         public static readonly List<SkillDef> skillDefs = new List<SkillDef>();
-        public static readonly List<SkillFamily> skillFamilies = new List<SkillFamily>();
 
         public static bool AddBody(GameObject body) => Add(bodies, body);
         public static bool AddMaster(GameObject master) => Add(masters, master);
@@ -67,7 +58,6 @@ namespace R2API
         public static bool AddSurvivorDef(SurvivorDef survivor) => Add(survivors, survivor);
         public static bool AddBuffDef(BuffDef buff) => Add(buffs, buff);
         public static bool AddSkillDef(SkillDef skill) => Add(skillDefs, skill);
-        public static bool AddSkillFamily(SkillFamily family) => Add(skillFamilies, family);
 
         public static bool AddEntityState(Type state, out bool wasAdded) => wasAdded = Add(entityStates, state);
 
@@ -90,20 +80,13 @@ namespace R2API
 
 namespace R2API.Utils
 {
-    public enum CompatibilityLevel { NoNeedForSync, EveryoneMustHaveMod }
+    public enum CompatibilityLevel { EveryoneMustHaveMod }
 
     public enum VersionStrictness { DifferentModVersionsAreOk, EveryoneNeedSameModVersion }
 
     [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
     public class NetworkCompatibility : Attribute
     {
-        public CompatibilityLevel CompatibilityLevel { get; }
-        public VersionStrictness VersionStrictness { get; }
-
-        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.DifferentModVersionsAreOk)
-        {
-            CompatibilityLevel = compatibility;
-            VersionStrictness = versionStrictness;
-        }
+        public NetworkCompatibility(CompatibilityLevel compatibility = CompatibilityLevel.EveryoneMustHaveMod, VersionStrictness versionStrictness = VersionStrictness.DifferentModVersionsAreOk) { }
     }
 }

@@ -9,7 +9,7 @@ using UnityEngine.Networking;
 
 namespace RoR2
 {
-    public enum TeamIndex { None = -1, Neutral, Player, Monster, Lunar, Void }
+    public enum TeamIndex { None = -1, Player = 1, Monster }
 
     public class TeamComponent : MonoBehaviour
     {
@@ -29,18 +29,11 @@ namespace RoR2
 
         public string baseNameToken;
         public string subtitleNameToken;
-        public Texture portraitIcon;
-        public Color bodyColor;
-        public GameObject defaultCrosshairPrefab;
-        public GameObject preferredPodPrefab;
         public float baseMaxHealth = 100f;
-        public float baseRegen;
-        public float baseArmor;
         public float baseMoveSpeed = 7f;
         public float baseDamage = 12f;
         public float baseAttackSpeed = 1f;
         public float baseCrit = 1f;
-        public int baseJumpCount = 1;
         public float radius = 1f;
         public uint skinIndex;
         public HurtBox mainHurtBox;
@@ -53,13 +46,10 @@ namespace RoR2
         public float damage { get; private set; }
         public float attackSpeed { get; private set; }
         public float crit { get; private set; }
-        public float armor { get; private set; }
 
         public HealthComponent healthComponent => GetComponent<HealthComponent>();
         public TeamComponent teamComponent => GetComponent<TeamComponent>();
         public ModelLocator modelLocator => GetComponent<ModelLocator>();
-        public InputBankTest inputBank => GetComponent<InputBankTest>();
-        public CharacterMaster master { get; set; }
         public bool hasEffectiveAuthority => true;
         public Vector3 footPosition => transform.position;
         public Vector3 corePosition => transform.position + Vector3.up * radius;
@@ -101,12 +91,11 @@ namespace RoR2
         {
             var args = new RecalculateStatsAPI.StatHookEventArgs();
             RecalculateStatsAPI.Invoke(this, args);
-            maxHealth = (baseMaxHealth + args.baseHealthAdd) * (1f + args.healthMultAdd);
-            moveSpeed = (baseMoveSpeed + args.baseMoveSpeedAdd) * (1f + args.moveSpeedMultAdd);
-            damage = (baseDamage + args.baseDamageAdd) * (1f + args.damageMultAdd);
-            attackSpeed = (baseAttackSpeed + args.baseAttackSpeedAdd) * (1f + args.attackSpeedMultAdd);
+            maxHealth = baseMaxHealth;
+            moveSpeed = baseMoveSpeed * (1f + args.moveSpeedMultAdd);
+            damage = baseDamage;
+            attackSpeed = baseAttackSpeed;
             crit = baseCrit + args.critAdd;
-            armor = baseArmor + args.armorAdd;
         }
 
         public int GetBuffCount(BuffDef buff) => buff && buffs.TryGetValue(buff, out int count) ? count : 0;
@@ -197,7 +186,6 @@ namespace RoR2
     public class HurtBox : MonoBehaviour
     {
         public HealthComponent healthComponent;
-        public HurtBoxGroup hurtBoxGroup;
         public short indexInGroup;
 
         public TeamIndex teamIndex => healthComponent && healthComponent.body && healthComponent.body.teamComponent ? healthComponent.body.teamComponent.teamIndex : TeamIndex.None;
@@ -206,7 +194,6 @@ namespace RoR2
     public class HurtBoxGroup : MonoBehaviour
     {
         public HurtBox[] hurtBoxes = new HurtBox[0];
-        public HurtBox mainHurtBox;
     }
 
     public struct HurtBoxReference
@@ -253,13 +240,7 @@ namespace RoR2
 
     public class InputBankTest : MonoBehaviour
     {
-        private Vector3 aim;
-
-        public Vector3 aimDirection
-        {
-            get => aim.sqrMagnitude > 0f ? aim : transform.forward;
-            set => aim = value.normalized;
-        }
+        public Vector3 aimDirection => transform.forward;
 
         public Vector3 aimOrigin => GetComponent<CharacterBody>() ? GetComponent<CharacterBody>().corePosition : transform.position;
     }
@@ -304,33 +285,26 @@ namespace RoR2
         {
             public Renderer renderer;
             public Material defaultMaterial;
-            public bool ignoreOverlays;
         }
 
-        public CharacterBody body;
         public RendererInfo[] baseRendererInfos = new RendererInfo[0];
     }
 
     public class SkinDef : ScriptableObject
     {
         public string nameToken;
-        public Sprite icon;
-        public GameObject rootObject;
-        public UnlockableDef unlockableDef;
         public CharacterModel.RendererInfo[] rendererInfos = new CharacterModel.RendererInfo[0];
     }
 
     public class ModelSkinController : MonoBehaviour
     {
         public SkinDef[] skins = new SkinDef[0];
-        public int currentSkinIndex = -1;
 
         /// <summary>Puts each skin material on the model's renderer with the same index.</summary>
         public void ApplySkin(int skinIndex)
         {
             CharacterModel model = GetComponent<CharacterModel>();
             if (skinIndex < 0 || skinIndex >= skins.Length || !model) return;
-            currentSkinIndex = skinIndex;
             for (int i = 0; i < skins[skinIndex].rendererInfos.Length && i < model.baseRendererInfos.Length; i++)
             {
                 if (model.baseRendererInfos[i].renderer) model.baseRendererInfos[i].renderer.sharedMaterial = skins[skinIndex].rendererInfos[i].defaultMaterial;

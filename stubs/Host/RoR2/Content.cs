@@ -40,7 +40,6 @@ namespace RoR2
             ["Prefabs/Effects/ImpactEffects/PodGroundImpact"] = () => Blank("PodGroundImpact"),
             ["Prefabs/Effects/ImpactEffects/Bandit2SmokeBomb"] = () => Blank("Bandit2SmokeBomb"),
             ["Prefabs/Effects/ImpactEffects/BloodSplatterImpactEffect"] = () => Blank("BloodSplatterImpactEffect"),
-            ["Prefabs/Effects/OmniEffect/OmniExplosionVFXQuick"] = () => Blank("OmniExplosionVFXQuick"),
             ["Prefabs/Effects/OmniEffect/OmniImpactVFX"] = () => Blank("OmniImpactVFX"),
             ["Prefabs/Effects/LoaderSwingBasic"] = () => Blank("LoaderSwingBasic"),
             ["RoR2/Base/Scenes/moon2/MoonBatteries/MoonBatteryBlood/matMoonBatteryTrailBloodSiphon.mat"] = () => new Material(Shader.Find("Standard")) { name = "matMoonBatteryTrailBloodSiphon" },
@@ -76,7 +75,7 @@ namespace RoR2
             modelBase.transform.SetParent(body.transform, false);
             GameObject model = new GameObject("mdl" + name, false);
             model.transform.SetParent(modelBase.transform, false);
-            model.AddComponent<CharacterModel>().body = characterBody;
+            model.AddComponent<CharacterModel>();
             model.AddComponent<Animator>();
             ModelLocator locator = body.AddComponent<ModelLocator>();
             locator.modelBaseTransform = modelBase.transform;
@@ -96,9 +95,8 @@ namespace RoR2
             HurtBoxGroup group = model.GetComponent<HurtBoxGroup>() ?? model.AddComponent<HurtBoxGroup>();
             HurtBox hurtBox = hurtBoxObject.AddComponent<HurtBox>();
             hurtBox.healthComponent = body.GetComponent<HealthComponent>();
-            hurtBox.hurtBoxGroup = group;
             group.hurtBoxes = new[] { hurtBox };
-            group.mainHurtBox = body.mainHurtBox = hurtBox;
+            body.mainHurtBox = hurtBox;
             return hurtBox;
         }
 
@@ -158,23 +156,15 @@ namespace RoR2
     public class SurvivorDef : ScriptableObject
     {
         public GameObject bodyPrefab;
-        public GameObject displayPrefab;
-        public Color primaryColor;
         public string displayNameToken;
         public string descriptionToken;
         public string outroFlavorToken;
         public string mainEndingEscapeFailureFlavorToken;
-        public float desiredSortPosition;
-        public UnlockableDef unlockableDef;
-        public string cachedName;
     }
 
     public class BuffDef : ScriptableObject
     {
-        public Sprite iconSprite;
-        public Color buffColor = Color.white;
         public bool canStack;
-        public bool isDebuff;
     }
 
     public static class RoR2Content
@@ -207,7 +197,6 @@ namespace RoR2
     {
         public Vector3 origin;
         public float scale = 1f;
-        public Quaternion rotation = Quaternion.identity;
     }
 
     /// <summary>Effects draw nothing.</summary>
@@ -224,7 +213,7 @@ namespace RoR2
     {
         private static readonly System.Random random = new System.Random(0);
 
-        public static uint PlaySound(string soundString, GameObject gameObject) => AkSoundEngine.PostEvent(soundString, gameObject);
+        public static void PlaySound(string soundString, GameObject gameObject) => AkSoundEngine.PostEvent(soundString, gameObject);
 
         /// <summary>True with the given percent chance.</summary>
         public static bool CheckRoll(float percentChance) => percentChance > 0f && random.NextDouble() * 100.0 < percentChance;
@@ -272,11 +261,10 @@ namespace RoR2.WwiseUtils
 /// <summary>Stand-in for Wwise's game object.</summary>
 public class AkGameObj : MonoBehaviour { }
 
-/// <summary>Stand-in for Wwise: records loaded banks and posted events and plays nothing.</summary>
+/// <summary>Stand-in for Wwise: records loaded banks and plays nothing.</summary>
 public static class AkSoundEngine
 {
     public static readonly List<string> loadedBanks = new List<string>();
-    public static readonly List<string> postedEvents = new List<string>();
 
     public static bool LoadBank(string path)
     {
@@ -285,11 +273,7 @@ public static class AkSoundEngine
         return true;
     }
 
-    public static uint PostEvent(string eventName, GameObject gameObject)
-    {
-        postedEvents.Add(eventName);
-        return (uint)postedEvents.Count;
-    }
+    public static void PostEvent(string eventName, GameObject gameObject) { }
 }
 
 namespace RoR2

@@ -55,7 +55,7 @@ namespace RoR2
         public bool rejected;
     }
 
-    public enum AttackerFiltering { Default, AlwaysHit, NeverHitSelf, AlwaysHitSelf }
+    public enum AttackerFiltering { NeverHitSelf = 2 }
 
     public static class TeamRules
     {
@@ -82,18 +82,17 @@ namespace RoR2
         /// <summary>Healths already hit; each is hit once over every Fire of this attack.</summary>
         private readonly List<HealthComponent> ignoredHealthComponentList = new List<HealthComponent>();
 
-        public bool Fire(List<HurtBox> hitResults = null)
+        public bool Fire()
         {
             if (!hitBoxGroup) return false;
             Bounds[] boxes = hitBoxGroup.hitBoxes.Where(h => h && h.gameObject.activeInHierarchy).Select(h => h.bounds).ToArray();
             bool hit = false;
-            foreach (Collider collider in Physics.Colliders(LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
+            foreach (Collider collider in Physics.Colliders(LayerIndex.entityPrecise.mask))
             {
                 HurtBox hurtBox = collider.GetComponent<HurtBox>();
                 if (!TeamRules.CanHit(teamIndex, hurtBox) || ignoredHealthComponentList.Contains(hurtBox.healthComponent)) continue;
                 if (!boxes.Any(b => b.Intersects(collider.bounds))) continue;
                 ignoredHealthComponentList.Add(hurtBox.healthComponent);
-                hitResults?.Add(hurtBox);
                 hit = true;
                 Vector3 away = (hurtBox.transform.position - (attacker ? attacker.transform.position : hurtBox.transform.position)).normalized;
                 hurtBox.healthComponent.TakeDamage(new DamageInfo
@@ -118,11 +117,6 @@ namespace RoR2
     {
         public enum FalloffModel { None, Linear, SweetSpot }
 
-        public struct Result
-        {
-            public int hitCount;
-        }
-
         public GameObject attacker;
         public GameObject inflictor;
         public TeamIndex teamIndex;
@@ -142,7 +136,7 @@ namespace RoR2
         /// 1 - distance/radius (at least a quarter); SweetSpot is full within a quarter of the
         /// radius and half beyond.
         /// </summary>
-        public Result Fire()
+        public void Fire()
         {
             var hit = new HashSet<HealthComponent>();
             foreach (Collider collider in Physics.OverlapSphere(position, radius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
@@ -167,7 +161,6 @@ namespace RoR2
                     damageType = damageType,
                 });
             }
-            return new Result { hitCount = hit.Count };
         }
     }
 }

@@ -34,17 +34,15 @@ namespace RoR2.CharacterAI
         public float aimVectorDampTime;
         public float aimVectorMaxSpeed;
 
-        public AISkillDriver[] skillDrivers => GetComponents<AISkillDriver>();
-
         private void Awake() => currentEnemy = new Target();
     }
 
     public class AISkillDriver : MonoBehaviour
     {
-        public enum TargetType { CurrentEnemy, NearestFriendlyInSkillRange, CurrentLeader, Custom }
-        public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget, FleeMoveTarget }
-        public enum AimType { None, AtMoveTarget, AtCurrentEnemy, AtCurrentLeader, MoveDirection }
-        public enum ButtonPressType { Hold, Abstain, TapContinuous }
+        public enum TargetType { CurrentEnemy }
+        public enum MovementType { ChaseMoveTarget = 1, StrafeMovetarget }
+        public enum AimType { AtMoveTarget = 1 }
+        public enum ButtonPressType { Hold }
 
         public string customName;
         public SkillSlot skillSlot;

@@ -66,8 +66,6 @@ namespace RoR2.Projectile
         public string startSound;
         public GameObject ghostPrefab;
 
-        public TeamFilter teamFilter => GetComponent<TeamFilter>();
-
         private void Start()
         {
             if (!string.IsNullOrEmpty(startSound)) Util.PlaySound(startSound, gameObject);
@@ -104,7 +102,7 @@ namespace RoR2.Projectile
             Collider[] own = GetComponentsInChildren<Collider>();
             RaycastHit best = default;
             bool found = false;
-            foreach (Collider collider in Physics.Colliders(LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore))
+            foreach (Collider collider in Physics.Colliders(LayerIndex.world.mask | LayerIndex.entityPrecise.mask))
             {
                 HurtBox hurtBox = collider.GetComponent<HurtBox>();
                 if ((hurtBox && hurtBox.teamIndex == team) || own.Contains(collider) || own.Any(c => Physics.GetIgnoreCollision(c, collider))) continue;

@@ -94,7 +94,6 @@ namespace RoR2.Skills
         public struct Variant
         {
             public SkillDef skillDef;
-            public UnlockableDef unlockableDef;
         }
 
         public Variant[] variants = new Variant[0];
@@ -109,7 +108,6 @@ namespace RoR2.Skills
         public string skillNameToken;
         public string skillDescriptionToken;
         public string[] keywordTokens = new string[0];
-        public Sprite icon;
         public SerializableEntityStateType activationState;
         public string activationStateMachineName;
         public InterruptPriority interruptPriority;
@@ -119,9 +117,6 @@ namespace RoR2.Skills
         public int requiredStock = 1;
         public int stockToConsume = 1;
         public bool fullRestockOnAssign = true;
-        public bool isCombatSkill;
-        public bool mustKeyPress;
-        public bool cancelSprintingOnActivation = true;
 
         public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot) => null;
 
@@ -133,12 +128,7 @@ namespace RoR2.Skills
             return IsReady(skillSlot) && machine && machine.CanInterruptState(interruptPriority);
         }
 
-        public virtual EntityState InstantiateNextState(GenericSkill skillSlot)
-        {
-            EntityState state = activationState.Instantiate();
-            if (state is BaseSkillState skillState) skillState.activatorSkillSlot = skillSlot;
-            return state;
-        }
+        public virtual EntityState InstantiateNextState(GenericSkill skillSlot) => activationState.Instantiate();
 
         public virtual void OnExecute(GenericSkill skillSlot)
         {

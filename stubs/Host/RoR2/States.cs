@@ -23,22 +23,18 @@ namespace EntityStates
     {
         public EntityStateMachine outer;
         public float fixedAge;
-        public float age;
 
         protected GameObject gameObject => outer.gameObject;
         protected Transform transform => outer.transform;
         protected CharacterBody characterBody => outer.GetComponent<CharacterBody>();
-        protected HealthComponent healthComponent => outer.GetComponent<HealthComponent>();
         protected CharacterDirection characterDirection => outer.GetComponent<CharacterDirection>();
         protected InputBankTest inputBank => outer.GetComponent<InputBankTest>();
-        protected SkillLocator skillLocator => outer.GetComponent<SkillLocator>();
         protected ModelLocator modelLocator => outer.GetComponent<ModelLocator>();
         protected bool isAuthority => !characterBody || characterBody.hasEffectiveAuthority;
 
         public virtual void OnEnter() { }
         public virtual void OnExit() { }
         public virtual void FixedUpdate() => fixedAge += Time.fixedDeltaTime;
-        public virtual void Update() => age += Time.deltaTime;
         public virtual InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Any;
         public virtual void OnSerialize(NetworkWriter writer) { }
         public virtual void OnDeserialize(NetworkReader reader) { }
@@ -64,7 +60,6 @@ namespace EntityStates
         protected float damageStat;
         protected float attackSpeedStat = 1f;
         protected float critStat;
-        protected float moveSpeedStat;
 
         public override void OnEnter()
         {
@@ -74,7 +69,6 @@ namespace EntityStates
                 damageStat = characterBody.damage;
                 attackSpeedStat = characterBody.attackSpeed;
                 critStat = characterBody.crit;
-                moveSpeedStat = characterBody.moveSpeed;
             }
         }
 
@@ -85,10 +79,7 @@ namespace EntityStates
         protected TeamIndex GetTeam() => TeamComponent.GetObjectTeam(gameObject);
     }
 
-    public class BaseSkillState : BaseState
-    {
-        public GenericSkill activatorSkillSlot { get; set; }
-    }
+    public class BaseSkillState : BaseState { }
 
     /// <summary>The plain main state: stands and waits.</summary>
     public class GenericCharacterMain : BaseState { }
@@ -158,7 +149,6 @@ namespace RoR2
         private void Update()
         {
             if (nextState != null) SetState(nextState);
-            state?.Update();
         }
 
         private void OnDestroy() => state?.OnExit();

@@ -32,9 +32,8 @@ namespace UnityEngine
                 switch (words[0])
                 {
                     case "texture":
-                        Texture2D texture = new Texture2D { name = name };
-                        bundle.assets.Add(texture);
-                        bundle.assets.Add(new Sprite { name = name, texture = texture });
+                        bundle.assets.Add(new Texture2D { name = name });
+                        bundle.assets.Add(new Sprite { name = name });
                         break;
                     case "material":
                         bundle.assets.Add(new Material(Shader.Find("Standard")) { name = name });

@@ -129,14 +129,6 @@ namespace UnityEngine
                         field.SetValue(boxed, RemapValue(field.GetValue(boxed), map));
                     }
                     return boxed;
-                case System.Collections.IList list when !(list is Array):
-                    var newList = (System.Collections.IList)Activator.CreateInstance(list.GetType());
-                    foreach (object item in list) newList.Add(RemapValue(item, map));
-                    return newList;
-                case System.Collections.IDictionary dictionary:
-                    var newDictionary = (System.Collections.IDictionary)Activator.CreateInstance(dictionary.GetType());
-                    foreach (System.Collections.DictionaryEntry entry in dictionary) newDictionary[entry.Key] = RemapValue(entry.Value, map);
-                    return newDictionary;
                 default:
                     return value;
             }
@@ -166,7 +158,6 @@ namespace UnityEngine
             if (enter) Enter();
         }
 
-        public GameObject gameObject => this;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public static GameObject CreatePrimitive(PrimitiveType type)
@@ -174,8 +165,7 @@ namespace UnityEngine
             GameObject primitive = new GameObject(type.ToString());
             primitive.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
             primitive.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) primitive.AddComponent<SphereCollider>();
-            else primitive.AddComponent<BoxCollider>();
+            primitive.AddComponent<SphereCollider>();
             return primitive;
         }
 
@@ -191,7 +181,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.Where(c => c).OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => c && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => c).OfType<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
@@ -264,7 +253,7 @@ namespace UnityEngine
         }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Sphere }
 
     public class Component : Object
     {
@@ -274,9 +263,7 @@ namespace UnityEngine
         public Transform transform => gameObjectField.transform;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
 
@@ -366,7 +353,6 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; internal set; }
@@ -383,7 +369,6 @@ namespace UnityEngine
         public static void Tick(float deltaTime)
         {
             Time.deltaTime = Time.unscaledDeltaTime = Time.fixedDeltaTime = deltaTime;
-            Time.time += deltaTime;
             foreach (MonoBehaviour behaviour in Live()) if (!behaviour.started) { behaviour.started = true; Send(behaviour, "Start"); }
             foreach (MonoBehaviour behaviour in Live()) Send(behaviour, "FixedUpdate");
             foreach (MonoBehaviour behaviour in Live()) Send(behaviour, "Update");

@@ -7,12 +7,10 @@ namespace UnityEngine
 {
     public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
+    public enum CollisionDetectionMode { ContinuousDynamic = 2 }
 
     public abstract class Collider : Component
     {
-        public bool enabled = true;
-        public bool isTrigger;
         public Vector3 center;
 
         protected abstract Vector3 LocalSize { get; }
@@ -53,29 +51,28 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-        public Transform transform => collider ? collider.transform : null;
     }
 
     public static class Physics
     {
         private static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        public static void IgnoreCollision(Collider a, Collider b)
         {
-            if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
-            else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
+            ignored.Add((a, b));
+            ignored.Add((b, a));
         }
 
         public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains((a, b));
 
         /// <summary>Colliders of the scene on the masked layers.</summary>
-        public static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction trigger) =>
+        public static IEnumerable<Collider> Colliders(int layerMask) =>
             GameObject.scene.ToArray().Where(go => go && go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
                 .SelectMany(go => go.GetComponents<Collider>())
-                .Where(c => c && c.enabled && (!c.isTrigger || trigger == QueryTriggerInteraction.Collide));
+                .Where(c => c);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask, QueryTriggerInteraction trigger = QueryTriggerInteraction.UseGlobal) =>
-            Colliders(layerMask, trigger).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+            Colliders(layerMask).Where(c => (c.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction trigger = QueryTriggerInteraction.UseGlobal)
         {
@@ -83,7 +80,7 @@ namespace UnityEngine
             Ray ray = new Ray(origin, direction);
             float best = maxDistance;
             bool found = false;
-            foreach (Collider collider in Colliders(layerMask, trigger))
+            foreach (Collider collider in Colliders(layerMask))
             {
                 if (collider.bounds.IntersectRay(ray, out float distance) && distance <= best)
                 {

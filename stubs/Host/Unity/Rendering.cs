@@ -12,7 +12,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
     }
 
     public class TextAsset : Object
@@ -68,7 +67,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         public ShadowCastingMode shadowCastingMode;
         public bool receiveShadows = true;
@@ -100,7 +98,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off }
 }
 
 namespace UnityEngine.Rendering.PostProcessing

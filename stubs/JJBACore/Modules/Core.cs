@@ -83,10 +83,7 @@ namespace JJBAMod.Modules
         {
             BuffDef buff = ScriptableObject.CreateInstance<BuffDef>();
             buff.name = buffName;
-            buff.iconSprite = buffIcon;
-            buff.buffColor = buffColor;
             buff.canStack = canStack;
-            buff.isDebuff = isDebuff;
             ContentAddition.AddBuffDef(buff);
             return buff;
         }

@@ -30,17 +30,10 @@ namespace JJBAMod.Modules
             CharacterBody body = bodyPrefab.GetComponent<CharacterBody>();
             body.baseNameToken = bodyInfo.bodyNameToken;
             body.subtitleNameToken = bodyInfo.subtitleNameToken;
-            body.portraitIcon = bodyInfo.characterPortrait;
-            body.bodyColor = bodyInfo.bodyColor;
-            body.defaultCrosshairPrefab = bodyInfo.crosshair;
-            body.preferredPodPrefab = bodyInfo.podPrefab;
             body.baseMaxHealth = bodyInfo.maxHealth;
-            body.baseRegen = bodyInfo.healthRegen;
-            body.baseArmor = bodyInfo.armor;
             body.baseMoveSpeed = bodyInfo.moveSpeed;
-            body.baseJumpCount = bodyInfo.jumpCount;
 
-            model.AddComponent<CharacterModel>().body = body;
+            model.AddComponent<CharacterModel>();
             model.AddComponent<Animator>();
             LegacyResourcesAPI.AddHurtBox(model, body);
             ContentAddition.AddBody(bodyPrefab);
@@ -70,19 +63,15 @@ namespace JJBAMod.Modules
             return display ? PrefabAPI.InstantiateClone(display, bodyPrefab.name + "Display", false) : null;
         }
 
-        internal static void RegisterNewSurvivor(GameObject bodyPrefab, GameObject displayPrefab, Color color, string tokenPrefix, UnlockableDef unlockableDef, float sortPosition)
+        internal static void RegisterNewSurvivor(GameObject bodyPrefab, string tokenPrefix)
         {
             SurvivorDef survivor = ScriptableObject.CreateInstance<SurvivorDef>();
-            survivor.name = survivor.cachedName = bodyPrefab.name.Replace("Body", "");
+            survivor.name = bodyPrefab.name.Replace("Body", "");
             survivor.bodyPrefab = bodyPrefab;
-            survivor.displayPrefab = displayPrefab;
-            survivor.primaryColor = color;
             survivor.displayNameToken = tokenPrefix + "NAME";
             survivor.descriptionToken = tokenPrefix + "DESCRIPTION";
             survivor.outroFlavorToken = tokenPrefix + "OUTRO_FLAVOR";
             survivor.mainEndingEscapeFailureFlavorToken = tokenPrefix + "OUTRO_FAILURE";
-            survivor.desiredSortPosition = sortPosition;
-            survivor.unlockableDef = unlockableDef;
             ContentAddition.AddSurvivorDef(survivor);
         }
 

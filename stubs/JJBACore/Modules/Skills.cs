@@ -33,7 +33,6 @@ namespace JJBAMod.Modules
         {
             SkillFamily family = ScriptableObject.CreateInstance<SkillFamily>();
             family.name = targetPrefab.name + familyName + "Family";
-            ContentAddition.AddSkillFamily(family);
             GenericSkill skill = targetPrefab.AddComponent<GenericSkill>();
             skill.skillName = skillName;
             skill._skillFamily = family;
@@ -47,7 +46,6 @@ namespace JJBAMod.Modules
             skillDef.skillNameToken = info.skillNameToken;
             skillDef.skillDescriptionToken = info.skillDescriptionToken;
             skillDef.keywordTokens = info.keywordTokens;
-            skillDef.icon = info.skillIcon;
             skillDef.activationState = info.activationState;
             skillDef.activationStateMachineName = info.activationStateMachineName;
             skillDef.interruptPriority = info.interruptPriority;
@@ -56,9 +54,6 @@ namespace JJBAMod.Modules
             skillDef.requiredStock = info.requiredStock;
             skillDef.stockToConsume = info.stockToConsume;
             skillDef.fullRestockOnAssign = info.fullRestockOnAssign;
-            skillDef.isCombatSkill = info.isCombatSkill;
-            skillDef.mustKeyPress = info.mustKeyPress;
-            skillDef.cancelSprintingOnActivation = info.cancelSprintingOnActivation;
             ContentAddition.AddSkillDef(skillDef);
             return skillDef;
         }
@@ -122,10 +117,7 @@ namespace JJBAMod.Modules
         {
             SkinDef skin = ScriptableObject.CreateInstance<SkinDef>();
             skin.name = skin.nameToken = skinName;
-            skin.icon = skinIcon;
             skin.rendererInfos = rendererInfos;
-            skin.rootObject = root;
-            skin.unlockableDef = unlockableDef;
             return skin;
         }
     }
@@ -133,7 +125,6 @@ namespace JJBAMod.Modules
     /// <summary>The body's slots beyond the skill locator's four.</summary>
     public class ExtraSkillSlots : MonoBehaviour
     {
-        public GenericSkill standSpecial;
         public GenericSkill skill;
     }
 
@@ -145,7 +136,6 @@ namespace JJBAMod.Modules
         {
             GenericSkill slot = Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, "StandSpecial", "StandSpecial");
             Skills.AddSkillToFamily(slot.skillFamily, skillDef);
-            Slots(bodyPrefab).standSpecial = slot;
         }
     }
 }

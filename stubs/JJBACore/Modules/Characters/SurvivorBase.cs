@@ -69,7 +69,7 @@ namespace JJBAMod.Modules.Characters
             prefabCharacterBody = bodyPrefab.GetComponent<CharacterBody>();
             prefabCharacterModel = Prefabs.SetupCharacterModel(bodyPrefab, customRendererInfos);
             displayPrefab = Prefabs.CreateDisplayPrefab(assetBundle, displayPrefabName, bodyPrefab);
-            Prefabs.RegisterNewSurvivor(bodyPrefab, displayPrefab, bodyInfo.bodyColor, survivorTokenPrefix, characterUnlockableDef, bodyInfo.sortPosition);
+            Prefabs.RegisterNewSurvivor(bodyPrefab, survivorTokenPrefix);
         }
 
         public abstract void InitializeEntityStateMachines();

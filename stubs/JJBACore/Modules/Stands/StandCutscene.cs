@@ -129,7 +129,7 @@ namespace JJBAMod.Modules.Stands
         {
             OnCutsceneEnd();
             CinematicScreen.title = null;
-            CinematicScreen.tint = Color.clear;
+            CinematicScreen.tint = default;
             CinematicScreen.cameraPosition = null;
             CinematicScreen.cutIn = null;
             CinematicScreen.segment = -1;
