@@ -213,7 +213,8 @@ namespace RoR2
     {
         private static readonly System.Random random = new System.Random(0);
 
-        public static void PlaySound(string soundString, GameObject gameObject) => AkSoundEngine.PostEvent(soundString, gameObject);
+        /// <summary>Sound plays nothing.</summary>
+        public static void PlaySound(string soundString, GameObject gameObject) { }
 
         /// <summary>True with the given percent chance.</summary>
         public static bool CheckRoll(float percentChance) => percentChance > 0f && random.NextDouble() * 100.0 < percentChance;
@@ -272,8 +273,6 @@ public static class AkSoundEngine
         loadedBanks.Add(path);
         return true;
     }
-
-    public static void PostEvent(string eventName, GameObject gameObject) { }
 }
 
 namespace RoR2
