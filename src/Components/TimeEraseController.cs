@@ -99,7 +99,7 @@ namespace JJBAMod.Survivors.Diavolo.Components
         // When time resumes, King Crimson strikes the nearest enemies all at once.
         private void OnTimeResumes()
         {
-            Util.PlaySound("Play_Diavolo_TimeEraseEnd", gameObject);
+            Util.PlaySound(DiavoloSounds.timeEraseEnd, gameObject);
 
             List<CharacterBody> victims = NearestEnemies();
             // The stand animation runs on every machine, but the damage below runs only on the
@@ -116,7 +116,7 @@ namespace JJBAMod.Survivors.Diavolo.Components
             // Buff, sound, effects and damage happen once, on the server, and reach clients
             // through the networked calls.
             body.AddTimedBuff(DiavoloAssets.resultBuff, 2f);
-            Util.PlaySound("Play_Diavolo_EpitaphCounter", gameObject);
+            Util.PlaySound(DiavoloSounds.epitaphCounter, gameObject);
             foreach (CharacterBody victim in victims)
             {
                 EffectManager.SimpleImpactEffect(SharedEffects.punchHitImpactEffect, victim.corePosition, Vector3.up, true);

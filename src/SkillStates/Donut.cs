@@ -39,7 +39,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                 this.lockedTarget = HurtBoxReference.FromHurtBox(standTracker ? standTracker.GetTrackingTarget() : null);
             }
 
-            Util.PlaySound("Play_Diavolo_Donut", base.gameObject);
+            Util.PlaySound(DiavoloSounds.donut, base.gameObject);
 
             if (this.standUser)
             {

@@ -18,7 +18,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             base.OnEnter();
             this.standUser = base.GetComponent<StandUser>();
 
-            Util.PlaySound("Play_Diavolo_Epitaph", base.gameObject);
+            Util.PlaySound(DiavoloSounds.epitaph, base.gameObject);
 
             if (this.standUser)
             {

@@ -30,8 +30,8 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             // clients; it may be null if the attacker is gone.
             HurtBox victimHurtBox = target.ResolveHurtBox();
 
-            Util.PlaySound("Play_Diavolo_EpitaphCounter", gameObject);
-            Util.PlaySound("Play_Diavolo_TimeErase", gameObject);
+            Util.PlaySound(DiavoloSounds.epitaphCounter, gameObject);
+            Util.PlaySound(DiavoloSounds.timeErase, gameObject);
             PlayAnimation("Gesture, Override", "EpitaphHit", "ThrowBomb.playbackRate", baseDuration);
 
             // Buffs are server-owned; the invincibility spans exactly the state's own duration.

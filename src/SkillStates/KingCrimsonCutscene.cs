@@ -18,10 +18,10 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
     {
         private static readonly Segment[] segments = new Segment[]
         {
-            new Segment { userState = "Ult1", standState = "UltStart", cameraSegment = "h1", frames = 46f, sound = "Play_Diavolo_HHA1" },
-            new Segment { userState = "Ult2", frames = 81f, sound = "Play_Diavolo_TimeErase" },
+            new Segment { userState = "Ult1", standState = "UltStart", cameraSegment = "h1", frames = 46f, sound = DiavoloSounds.ultimateStart },
+            new Segment { userState = "Ult2", frames = 81f, sound = DiavoloSounds.timeErase },
             new Segment { userState = "Ult3", frames = 13f },
-            new Segment { userState = "Ult4", standState = "UltEnd", cameraSegment = "h3", frames = 41f, sound = "Play_Diavolo_HHA3" }
+            new Segment { userState = "Ult4", standState = "UltEnd", cameraSegment = "h3", frames = 41f, sound = DiavoloSounds.ultimateFinish }
         };
 
         public static StandCinematic.Track track;

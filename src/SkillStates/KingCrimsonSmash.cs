@@ -36,7 +36,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             }
 
             PlayAnimation("Gesture, Override", "Smash", "ThrowBomb.playbackRate", duration);
-            Util.PlaySound("Play_Diavolo_Smash", gameObject);
+            Util.PlaySound(DiavoloSounds.smash, gameObject);
 
             // Unlike the punch, the smash spends 14 meter without first checking whether it can.
             if (standUser)

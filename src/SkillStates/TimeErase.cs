@@ -25,7 +25,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             base.OnEnter();
             if (!silent)
             {
-                Util.PlaySound("Play_Diavolo_TimeErase", gameObject);
+                Util.PlaySound(DiavoloSounds.timeErase, gameObject);
                 PlayAnimation("Gesture, Override", "TimeErase", "ThrowBomb.playbackRate", 0.7f);
             }
 
