@@ -189,7 +189,7 @@ namespace JJBAMod.Survivors.Diavolo
             });
 
             // locks onto a target within 15 m
-            this.bodyPrefab.AddComponent<StandTracker>().maxTrackingDistance = 15f;
+            this.bodyPrefab.AddComponent<StandTracker>().maxTrackingDistance = DiavoloStaticValues.punchLockOnRange;
 
             // vanilla sound banks on both the body and the display
             foreach (GameObject prefab in new[] { this.bodyPrefab, this.displayPrefab })
@@ -259,9 +259,8 @@ namespace JJBAMod.Survivors.Diavolo
                 isCombatSkill = true,
                 cancelSprintingOnActivation = false,
             });
-            // This cost matches the UseStand amount hard-coded in the matching state; Donut and
-            // Epitaph spend 28 and 12 themselves, so a change here has to be mirrored there.
-            smash.standCost = 14f;
+            // Each cost is the DiavoloStaticValues amount that the matching state spends.
+            smash.standCost = DiavoloStaticValues.smashStandCost;
             Skills.AddSecondarySkills(this.bodyPrefab, smash);
 
             // Blood Throw, the second secondary: its rule lets the backstrike through with a live mark.
@@ -295,7 +294,7 @@ namespace JJBAMod.Survivors.Diavolo
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SkillStates.TimeErase)),
                 activationStateMachineName = "Weapon2",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 9f,
+                baseRechargeInterval = DiavoloStaticValues.timeEraseCooldown,
                 baseMaxStock = 1,
                 fullRestockOnAssign = true,
                 mustKeyPress = true,
@@ -303,7 +302,7 @@ namespace JJBAMod.Survivors.Diavolo
                 cancelSprintingOnActivation = false,
             });
             // At 22 against a 120 gauge, a full gauge pays for five erases with 10 left over.
-            erase.standCost = 22f;
+            erase.standCost = DiavoloStaticValues.timeEraseStandCost;
             Skills.AddUtilitySkills(this.bodyPrefab, erase);
 
             // --- SPECIAL: Donut, 8s cooldown
@@ -318,13 +317,13 @@ namespace JJBAMod.Survivors.Diavolo
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SkillStates.Donut)),
                 activationStateMachineName = "Weapon2",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 8f,
+                baseRechargeInterval = DiavoloStaticValues.donutCooldown,
                 baseMaxStock = 1,
                 fullRestockOnAssign = true,
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true,
             });
-            donut.standCost = 28f;
+            donut.standCost = DiavoloStaticValues.donutStandCost;
             Skills.AddSpecialSkills(this.bodyPrefab, donut);
 
             // --- STAND SPECIAL: Epitaph, a counter stance, 7s cooldown
@@ -338,14 +337,14 @@ namespace JJBAMod.Survivors.Diavolo
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SkillStates.Epitaph)),
                 activationStateMachineName = "Weapon2",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 7f,
+                baseRechargeInterval = DiavoloStaticValues.epitaphCooldown,
                 baseMaxStock = 1,
                 fullRestockOnAssign = true,
                 mustKeyPress = true,
                 isCombatSkill = true,
                 cancelSprintingOnActivation = false,
             });
-            epitaph.standCost = 12f;
+            epitaph.standCost = DiavoloStaticValues.epitaphStandCost;
             // Epitaph is not given a skill family slot of its own here; it is attached through
             // ExtraSkills.AddStandSpecial instead.
             ExtraSkills.AddStandSpecial(this.bodyPrefab, epitaph);
@@ -361,14 +360,14 @@ namespace JJBAMod.Survivors.Diavolo
                 activationState = new EntityStates.SerializableEntityStateType(typeof(SkillStates.KingCrimsonUltimate)),
                 activationStateMachineName = "Weapon2",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 45f,
+                baseRechargeInterval = DiavoloStaticValues.ultimateCooldown,
                 baseMaxStock = 1,
                 fullRestockOnAssign = true,
                 mustKeyPress = true,
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true,
             });
-            smashUltimate.standCost = 50f;
+            smashUltimate.standCost = DiavoloStaticValues.ultimateStandCost;
             // The ultimate gets a named slot outside the four standard ones, and ExtraSkills keeps
             // a reference to it.
             GenericSkill ultimateSlot = Skills.CreateGenericSkillWithSkillFamily(this.bodyPrefab, "KingCrimson", "Ultimate");

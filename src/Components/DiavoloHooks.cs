@@ -46,7 +46,7 @@ namespace JJBAMod.Survivors.Diavolo.Components
             if (sender.HasBuff(DiavoloAssets.timeErasedBuff))
             {
                 // Adds 60% movement speed while time is erased.
-                args.moveSpeedMultAdd += 0.6f;
+                args.moveSpeedMultAdd += DiavoloStaticValues.timeEraseSpeedBonus;
             }
 
             if (sender.HasBuff(DiavoloAssets.resultBuff))

@@ -80,8 +80,7 @@ namespace JJBAMod.Survivors.Diavolo.Components
         {
             TeamIndex team = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None;
             HashSet<GameObject> burned = new HashSet<GameObject>();
-            // The 10 m radius is written here directly and does not read eraseProjectileRadius.
-            foreach (Collider collider in Physics.OverlapSphere(body.corePosition, 10f, LayerIndex.projectile.mask, QueryTriggerInteraction.Collide))
+            foreach (Collider collider in Physics.OverlapSphere(body.corePosition, DiavoloStaticValues.eraseProjectileRadius, LayerIndex.projectile.mask, QueryTriggerInteraction.Collide))
             {
                 ProjectileController projectile = collider ? collider.GetComponentInParent<ProjectileController>() : null;
                 // A projectile with several colliders is reached more than once; the set destroys
@@ -115,7 +114,7 @@ namespace JJBAMod.Survivors.Diavolo.Components
 
             // Buff, sound, effects and damage happen once, on the server, and reach clients
             // through the networked calls.
-            body.AddTimedBuff(DiavoloAssets.resultBuff, 2f);
+            body.AddTimedBuff(DiavoloAssets.resultBuff, DiavoloStaticValues.resultDuration);
             Util.PlaySound(DiavoloSounds.epitaphCounter, gameObject);
             foreach (CharacterBody victim in victims)
             {

@@ -13,7 +13,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
         {
             base.OnEnter();
             // The counter strikes for 8 times damageStat; scaled so the backstrike lands 700%.
-            damageStat *= 7f / 8f;
+            damageStat *= 7f / DiavoloStaticValues.epitaphDamageCoefficient;
 
             DiavoloMarkTracker tracker = GetComponent<DiavoloMarkTracker>();
             if (NetworkServer.active && tracker)

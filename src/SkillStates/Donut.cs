@@ -43,8 +43,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
 
             if (this.standUser)
             {
-                // The 28 spent here has to be kept equal to standCost on the Donut skill def.
-                this.standUser.UseStand(28f);
+                this.standUser.UseStand(DiavoloStaticValues.donutStandCost);
                 HurtBox target = this.lockedTarget.ResolveHurtBox();
                 if (target)
                 {
@@ -85,7 +84,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                         attacker = base.gameObject,
                         inflictor = base.gameObject,
                         teamIndex = base.GetTeam(),
-                        damage = 9f * this.damageStat,
+                        damage = DiavoloStaticValues.donutDamageCoefficient * this.damageStat,
                         procCoefficient = 1f,
                         hitEffectPrefab = SharedEffects.punchHitImpactEffect,
                         forceVector = this.standUser.ActionDirection * 3000f,

@@ -22,16 +22,15 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
 
             if (this.standUser)
             {
-                // The 12 spent here has to be kept equal to standCost on the Epitaph skill def.
-                this.standUser.UseStand(12f);
-                this.standUser.BeginAction(base.characterDirection ? base.characterDirection.forward : base.transform.forward, 1.2f, 1.2f);
+                this.standUser.UseStand(DiavoloStaticValues.epitaphStandCost);
+                this.standUser.BeginAction(base.characterDirection ? base.characterDirection.forward : base.transform.forward, 1.2f, DiavoloStaticValues.epitaphWindow);
                 this.standUser.PlayStandAnimation("EpitaphStance", 0.05f);
             }
 
             // Buffs are granted on the server only, and clients only read them.
             if (NetworkServer.active)
             {
-                base.characterBody.AddTimedBuff(DiavoloAssets.epitaphBuff, 1.2f);
+                base.characterBody.AddTimedBuff(DiavoloAssets.epitaphBuff, DiavoloStaticValues.epitaphWindow);
             }
         }
 
@@ -55,7 +54,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                 return;
             }
 
-            if (base.fixedAge >= 1.2f)
+            if (base.fixedAge >= DiavoloStaticValues.epitaphWindow)
             {
                 this.outer.SetNextStateToMain();
             }
@@ -74,7 +73,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             HurtBox nearest = null;
             // The search is seeded at 40 m squared (1600), so bodies farther away are never
             // chosen; distances are compared squared to avoid a square root.
-            float bestDistanceSqr = 40f * 40f;
+            float bestDistanceSqr = DiavoloStaticValues.epitaphCounterRange * DiavoloStaticValues.epitaphCounterRange;
             TeamIndex myTeam = base.GetTeam();
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
             {

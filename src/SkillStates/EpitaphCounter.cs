@@ -94,7 +94,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                         attacker = gameObject,
                         inflictor = gameObject,
                         teamIndex = GetTeam(),
-                        damage = 8f * damageStat,
+                        damage = DiavoloStaticValues.epitaphDamageCoefficient * damageStat,
                         procCoefficient = 1f,
                         hitEffectPrefab = SharedEffects.punchHitImpactEffect,
                         forceVector = standUser.ActionDirection * 2500f,

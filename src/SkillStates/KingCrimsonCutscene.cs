@@ -49,7 +49,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
         {
             if (standUser)
             {
-                standUser.UseStand(50f);
+                standUser.UseStand(DiavoloStaticValues.ultimateStandCost);
             }
 
             // Index of the last segment, clamped so an empty table still passes zero.
@@ -81,7 +81,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
         {
             List<CharacterBody> result = new List<CharacterBody>();
             TeamIndex team = GetTeam();
-            float range = 30f * 30f;
+            float range = DiavoloStaticValues.ultimateRadius * DiavoloStaticValues.ultimateRadius;
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
             {
                 if (body && body.healthComponent && body.healthComponent.alive && body.teamComponent && body.teamComponent.teamIndex != team && (body.corePosition - characterBody.corePosition).sqrMagnitude <= range)
@@ -115,7 +115,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             while (nextVictim < victims.Count && time >= nextHit)
             {
                 Strike(victims[nextVictim++]);
-                nextHit += 0.07f;
+                nextHit += DiavoloStaticValues.ultimateHitInterval;
             }
         }
 
@@ -146,7 +146,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             {
                 attacker = gameObject,
                 inflictor = gameObject,
-                damage = 18f * damageStat,
+                damage = DiavoloStaticValues.ultimateDamageCoefficient * damageStat,
                 crit = RollCrit(),
                 position = enemy.corePosition,
                 force = (enemy.corePosition - characterBody.corePosition).normalized * 2500f + Vector3.up * 1000f,
@@ -173,7 +173,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                 if (timeErase)
                 {
                     // Ends in a silent five second time erase on the Weapon2 machine.
-                    timeErase.SetInterruptState(new TimeErase { eraseDuration = 5f, silent = true }, InterruptPriority.Death);
+                    timeErase.SetInterruptState(new TimeErase { eraseDuration = DiavoloStaticValues.ultimateEraseDuration, silent = true }, InterruptPriority.Death);
                 }
             }
         }

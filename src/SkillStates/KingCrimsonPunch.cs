@@ -23,7 +23,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             standUser = GetComponent<StandUser>();
             // Cost falls with attack speed; at 2x speed it is 2. The 0.1 floor keeps a zero speed
             // from dividing by zero.
-            float standCost = 4f / Mathf.Max(characterBody.attackSpeed, 0.1f);
+            float standCost = DiavoloStaticValues.punchStandCost / Mathf.Max(characterBody.attackSpeed, 0.1f);
 
             // Only the authority decides; useStand, direction and target then reach the others
             // through serialization.
@@ -54,7 +54,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             // All fields must be set before base.OnEnter, which reads them to build the attack.
             if (useStand)
             {
-                damageCoefficient = 2.8f;
+                damageCoefficient = DiavoloStaticValues.punchDamageCoefficient;
                 hitStopDuration = 0f;
                 aimUser = false;
                 pushForce = 300f;
@@ -68,7 +68,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             }
             else
             {
-                damageCoefficient = 1.2f;
+                damageCoefficient = DiavoloStaticValues.diavoloPunchDamageCoefficient;
                 hitStopDuration = 0.012f;
                 pushForce = 150f;
                 baseDuration = 0.9f;

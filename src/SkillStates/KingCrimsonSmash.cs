@@ -41,7 +41,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
             // Unlike the punch, the smash spends 14 meter without first checking whether it can.
             if (standUser)
             {
-                standUser.UseStand(14f);
+                standUser.UseStand(DiavoloStaticValues.smashStandCost);
                 HurtBox target = lockedTarget.ResolveHurtBox();
                 if (target)
                 {
@@ -50,7 +50,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                 }
                 else
                 {
-                    standUser.BeginAction(smashDirection, 3f, duration);
+                    standUser.BeginAction(smashDirection, DiavoloStaticValues.smashReach, duration);
                 }
 
                 standUser.PlayStandAnimation("Smash", 0.05f);
@@ -78,7 +78,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
         private void Smash()
         {
             // With no stand, the point is 3 units ahead of the body's core.
-            Vector3 point = standUser ? standUser.StandPosition : characterBody.corePosition + characterDirection.forward * 3f;
+            Vector3 point = standUser ? standUser.StandPosition : characterBody.corePosition + characterDirection.forward * DiavoloStaticValues.smashReach;
             // Cast from 1 unit above and 8 units down so the blast snaps to the floor; in the air
             // the point stays where it is.
             if (Physics.Raycast(point + Vector3.up, Vector3.down, out RaycastHit ground, 8f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
@@ -99,7 +99,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
 
             if (boom)
             {
-                EffectManager.SpawnEffect(boom, new EffectData { origin = point, scale = 7f }, true);
+                EffectManager.SpawnEffect(boom, new EffectData { origin = point, scale = DiavoloStaticValues.smashRadius }, true);
             }
 
             EffectManager.SimpleSoundEffect(DiavoloAssets.smashHitSoundEvent.index, point, true);
@@ -109,8 +109,8 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
                 position = point,
-                radius = 7f,
-                baseDamage = 4.5f * damageStat,
+                radius = DiavoloStaticValues.smashRadius,
+                baseDamage = DiavoloStaticValues.smashDamageCoefficient * damageStat,
                 baseForce = 400f,
                 bonusForce = Vector3.up * 2200f,
                 procCoefficient = 1f,

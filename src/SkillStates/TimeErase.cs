@@ -14,7 +14,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
     {
         public static float baseDuration = 0.3f;
 
-        public float eraseDuration = 2.5f;
+        public float eraseDuration = DiavoloStaticValues.timeEraseDuration;
         /// <summary>
         /// Set for the cutscene follow-up so sound and animation do not fire a second time.
         /// </summary>
