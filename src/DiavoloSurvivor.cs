@@ -350,7 +350,7 @@ namespace JJBAMod.Survivors.Diavolo
             ExtraSkills.AddStandSpecial(this.bodyPrefab, epitaph);
 
             // --- ULTIMATE: King Crimson, 45s cooldown, in its own "KingCrimson" slot
-            StandSkillDef smashUltimate = Skills.CreateSkillDef<StandSkillDef>(new SkillDefInfo
+            StandSkillDef ultimate = Skills.CreateSkillDef<StandSkillDef>(new SkillDefInfo
             {
                 skillName = "DiavoloKingCrimsonUltimate",
                 skillNameToken = DIAVOLO_PREFIX + "ULTIMATE_NAME",
@@ -367,11 +367,11 @@ namespace JJBAMod.Survivors.Diavolo
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true,
             });
-            smashUltimate.standCost = DiavoloStaticValues.ultimateStandCost;
+            ultimate.standCost = DiavoloStaticValues.ultimateStandCost;
             // The ultimate gets a named slot outside the four standard ones, and ExtraSkills keeps
             // a reference to it.
             GenericSkill ultimateSlot = Skills.CreateGenericSkillWithSkillFamily(this.bodyPrefab, "KingCrimson", "Ultimate");
-            Skills.AddSkillToFamily(ultimateSlot.skillFamily, smashUltimate);
+            Skills.AddSkillToFamily(ultimateSlot.skillFamily, ultimate);
             ExtraSkills.Slots(this.bodyPrefab).skill = ultimateSlot;
         }
 

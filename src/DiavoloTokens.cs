@@ -8,7 +8,7 @@ namespace JJBAMod.Survivors.Diavolo
         {
             // Every key is this prefix plus a suffix, such as "TELTELIX_DIAVOLO_NAME". Code that
             // looks up these tokens must build the same string.
-            string prefix = "TELTELIX_DIAVOLO_";
+            string prefix = DiavoloSurvivor.DIAVOLO_PREFIX;
             // The colour tag opens after the first sentence and closes after the last tip, so new
             // tips go inside it.
             string description = "Diavolo, boss of Passione, and his stand King Crimson.<color=#CCD3E0>\n\n"

@@ -39,7 +39,7 @@ namespace JJBAMod.Survivors.Diavolo.SkillStates
 
         protected override StandCinematic.Track Track => track;
 
-        protected override string TitleToken => "TELTELIX_DIAVOLO_ULTIMATE_TITLE";
+        protected override string TitleToken => DiavoloSurvivor.DIAVOLO_PREFIX + "ULTIMATE_TITLE";
 
         protected override Color TitleColor => new Color(0.95f, 0.25f, 0.4f);
 
